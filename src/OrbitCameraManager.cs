@@ -47,8 +47,9 @@ public class OrbitCameraManager : MonoBehaviour, IManager
         m_RotationYaw   = p_Request.Yaw;
         m_RotationPitch = p_Request.Pitch;
 
-        // Camera.current is the camera now rendering and may be null outside rendering callbacks.
-        Camera.current.fieldOfView = p_Request.Fov;
+        // The camera on this object, the one that Move places; Camera.current is null outside
+        // rendering callbacks.
+        GetComponent<Camera>().fieldOfView = p_Request.Fov;
 
         Move();
     }
