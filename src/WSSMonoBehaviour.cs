@@ -93,16 +93,15 @@ public class WSSMonoBehaviour : MonoBehaviour
             return;
         }
 
-        // Waits at most 100 ms for space; when adding fails the request is dropped and the holder
-        // keeps the older id.
+        // The newest id is recorded before queuing, so the main thread never takes this request
+        // before it is known as the user's latest.
+        m_HolderRequests.AddOrUpdate(p_UserId, l_RequestToQueue.RequestId, (p_Key, p_OldValue) =>
+        {
+            return l_RequestToQueue.RequestId;
+        });
+        // Waits at most 100 ms for space; when adding fails the request is dropped.
         if(m_Requests.TryAdd(l_RequestToQueue,TimeSpan.FromMilliseconds(100)))
         {
-            // Only after queuing is the newest id recorded, so a dropped request never hides one
-            // that was queued.
-            m_HolderRequests.AddOrUpdate(p_UserId, l_RequestToQueue.RequestId, (p_Key, p_OldValue) =>
-            {
-                return l_RequestToQueue.RequestId;
-            });
             Logger.Debug("Request successfully added to queue");
         }
 
@@ -202,7 +201,8 @@ public class WSSMonoBehaviour : MonoBehaviour
             if (l_Request.Type == "UPDATE")
             {
                 string l_OutRequestId;
-                string l_OutRemoveValue;
+                // Removing this pair leaves the entry alone once it holds a newer request's id.
+                var l_OwnEntry = new KeyValuePair<string, string>(l_Request.UserId, l_Request.RequestId);
                 var l_UpdateRequest = l_Request as UpdateRequest;
 
                 // The scene state is applied even to superseded requests, so a later request
@@ -222,9 +222,9 @@ public class WSSMonoBehaviour : MonoBehaviour
                 if (!IsValidImageSize(l_UpdateRequest.Width, l_UpdateRequest.Height))
                 {
                     l_Request.IsSkipped = true;
-                    // The entry is cleared so the user's next request is not compared against this
-                    // one.
-                    m_HolderRequests.TryRemove(l_Request.UserId, out l_OutRemoveValue);
+                    // The entry is cleared while it still holds this request, so the user's next
+                    // request is not compared against this one.
+                    ((ICollection<KeyValuePair<string, string>>)m_HolderRequests).Remove(l_OwnEntry);
                     return;
                 }
 
@@ -236,8 +236,8 @@ public class WSSMonoBehaviour : MonoBehaviour
                 l_UpdateRequest.Answer.Wss.SendAsync(Convert.ToBase64String(l_UpdateRequest.Answer.Image));
 
 
-                // Rendering is done, so no later request for this user counts as superseded.
-                m_HolderRequests.TryRemove(l_Request.UserId, out l_OutRemoveValue);
+                // Rendering is done; an entry that a newer request already holds stays.
+                ((ICollection<KeyValuePair<string, string>>)m_HolderRequests).Remove(l_OwnEntry);
             }
         }
     }
