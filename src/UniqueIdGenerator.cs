@@ -7,8 +7,8 @@ using Random = UnityEngine.Random;
 public static class UniqueIdGenerator
 {
     /// <summary>
-    /// One shared generator; System.Random is not thread-safe, so calls should come from one
-    /// thread.
+    /// One shared generator; System.Random is not thread-safe, so each draw holds its lock, as
+    /// calls come from several socket threads.
     /// </summary>
     static private System.Random m_Random = new System.Random();
     /// <summary>
@@ -27,6 +27,9 @@ public static class UniqueIdGenerator
     public static string GenerateRandomString(int length = 20)
     {
         // Each character is drawn from 36 uppercase letters and digits.
-        return new string(Enumerable.Repeat("ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789", length).Select(s => s[m_Random.Next(s.Length)]).ToArray());
+        lock (m_Random)
+        {
+            return new string(Enumerable.Repeat("ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789", length).Select(s => s[m_Random.Next(s.Length)]).ToArray());
+        }
     }
 }

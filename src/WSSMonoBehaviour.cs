@@ -258,6 +258,8 @@ public class WSSMonoBehaviour : MonoBehaviour
 
     void OnDestroy()
     {
+        // The event is static, so a destroyed component would otherwise stay subscribed.
+        WSS.OnMessageReceived -= MessageReceived;
         m_WebSocketServer.Stop();
     }
 
