@@ -8,7 +8,7 @@ using Models;
 /// </summary>
 public class WSS : WebSocketBehavior
 {
-    private DateTime m_startTime= DateTime.Now;
+    private DateTime m_StartTime= DateTime.Now;
     public delegate void MessageReceived(string p_UserId, string p_Data, Answer p_Context);
     public static event MessageReceived OnMessageReceived;
 
@@ -35,7 +35,7 @@ public class WSS : WebSocketBehavior
     {
         base.SendAsync(p_B64image, OnSend);
     }
-    protected void OnSend(bool psend)
+    protected void OnSend(bool p_Sent)
     {
     }
 

@@ -162,7 +162,7 @@ public class WSSMonoBehaviour : MonoBehaviour
         return width > 0 && height > 0 && width <= l_MaxSize && height <= l_MaxSize;
     }
 
-    void RenderToTexture(int width, int height, Answer l_Answer)
+    void RenderToTexture(int width, int height, Answer p_Answer)
     {
         Logger.Debug("RENDER TEXTURE THREAD ID :" + Thread.CurrentThread.ManagedThreadId);
         var currentRenderTexture = GetRenderTexture(width, height);
@@ -175,7 +175,7 @@ public class WSSMonoBehaviour : MonoBehaviour
         var currentTexture = GetTexture2D(width, height);
         currentTexture.ReadPixels(new Rect(0, 0, width, height), 0, 0);
 
-        l_Answer.Image = currentTexture.EncodeToJPG(100);
+        p_Answer.Image = currentTexture.EncodeToJPG(100);
 
 
         // Lets the camera draw to the screen again, and stops later reads from touching this
@@ -244,13 +244,13 @@ public class WSSMonoBehaviour : MonoBehaviour
 
     void RequestActions(Request p_Request)
     {
-        foreach (var l_Manager in m_Managers)
+        foreach (var l_Entry in m_Managers)
         {
-            if (l_Manager.Key == p_Request.GetType())
+            if (l_Entry.Key == p_Request.GetType())
             {
-                foreach (var m_Manager in l_Manager.Value)
+                foreach (var l_Manager in l_Entry.Value)
                 {
-                    m_Manager.ConsumeUpdateRequest(p_Request as UpdateRequest);
+                    l_Manager.ConsumeUpdateRequest(p_Request as UpdateRequest);
                 }
             }
         }
