@@ -1,8 +1,5 @@
 using System;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
-using UnityEngine;
-using Random = UnityEngine.Random;
 
 public static class UniqueIdGenerator
 {

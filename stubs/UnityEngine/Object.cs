@@ -115,11 +115,4 @@ namespace UnityEngine
             Console.WriteLine(message);
         }
     }
-
-    /// <summary>
-    /// The type alone: UniqueIdGenerator's alias names it.
-    /// </summary>
-    public static class Random
-    {
-    }
 }
